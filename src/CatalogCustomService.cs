@@ -123,7 +123,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Catalog.BusinessCatalog
             string applicationRootPath = AppDomain.CurrentDomain.BaseDirectory;
 
             #region reference PLC file
-            ICatalogueService catalogueService = Microsoft.Practices.ServiceLocation.ServiceLocator.Current.GetInstance<ICatalogueService>();
+            ICatalogueService catalogueService = CommonServiceLocator.ServiceLocator.Current.GetInstance<ICatalogueService>();
 
             var devicedescriptions = Path.Combine(applicationRootPath, catalogueService.CatalogResourcesPath, catalogueService.DeviceDescriptionFilePath);
 

@@ -7,7 +7,7 @@ using JaldeMex.Automation.SoMachineBasic.Common.CommonCore.Log;
 using JaldeMex.Automation.SoMachineBasic.Entities.Common;
 using CatalogHelper = JaldeMex.Automation.SoMachineBasic.Catalog.BusinessCatalog.CatalogHelper;
 using JaldeMex.Automation.SoMachineBasic.Catalog.BusinessCatalog.Exceptions;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects.IOObjects.Enums;
 
 namespace JaldeMex.Automation.SoMachineBasic.Catalog.BusinessCatalog.CLICom
