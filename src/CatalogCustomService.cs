@@ -144,9 +144,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Catalog.BusinessCatalog
                     var files = Directory.EnumerateFiles(directory);
                     foreach (var file in files)
                     {
-                        // A substring test on the full path, so the first file whose path contains
-                        // the reference wins, and enumeration order is not defined.
-                        if (file.Contains(referencePlctofind))
+                        // The file name without extension is the reference, or the reference
+                        // followed by "_devdesc" (module and cartridge files).
+                        string name = Path.GetFileNameWithoutExtension(file);
+                        if (name == referencePlctofind || name == referencePlctofind + "_devdesc")
                         {
                             return file;
                         }

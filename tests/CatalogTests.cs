@@ -133,6 +133,15 @@ namespace JaldeMex.Automation.SoMachineBasic.Catalog.Tests
         }
 
         [Fact]
+        public void CustomServiceLoadsTheDeviceOfThatVeryNameNotOneStartingTheSame()
+        {
+            foreach (string reference in new[] { "TM100C16R", "TM100C24R", "TM100C40R", "TMCR2SL1" })
+            {
+                Assert.Equal(reference, custom.LoadCustomDevice(CatalogVersion, reference).Informations.Name.Default);
+            }
+        }
+
+        [Fact]
         public void ResourceClassesGiveTheDescriptionTextAndTheImage()
         {
             Assert.Contains("<Name>TM200C24T</Name>", DorribexDeviceDescription.TM200C24T);
