@@ -88,6 +88,14 @@ namespace JaldeMex.Automation.SoMachineBasic.Catalog.Tests
             Assert.Equal(0, value);
             Assert.True(cli.GetUshortProperty("TM200C24T", "PLSPWM3OutputMask", ref value));
             Assert.Equal(8, value);
+
+            // The fixed values of this reference hold when the catalog has the device too.
+            Write("TWDXCPRTC", string.Empty);
+            Register(new CatalogueService(CatalogVersion));
+            Assert.True(cli.GetUshortProperty("TWDXCPRTC", "OptionMask", ref value));
+            Assert.Equal(4, value);
+            Assert.True(cli.GetUshortProperty("TWDXCPRTC", "ConnectorsAvailable", ref value));
+            Assert.Equal(0, value);
         }
 
         [Fact]

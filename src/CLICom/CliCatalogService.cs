@@ -680,9 +680,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Catalog.BusinessCatalog.CLICom
 
             #region Special TWDXCPRTC managment
 
-            // This reference gets fixed values even when the catalog has no such device. A device
-            // found below may still overwrite OptionMask and ConnectorsAvailable, because the
-            // device switch runs afterwards.
+            // This reference gets fixed values even when the catalog has no such device. The
+            // device switch below leaves its OptionMask and ConnectorsAvailable as set here.
             if (reference == "TWDXCPRTC")
             {
                 switch (propertyNameWithoutDigit)
@@ -758,11 +757,11 @@ namespace JaldeMex.Automation.SoMachineBasic.Catalog.BusinessCatalog.CLICom
 
                     // The string "426" has no "0x" prefix, so it is parsed as decimal 426, unlike
                     // the hex defaults around it.
-                    case "ConnectorsAvailable":
+                    case "ConnectorsAvailable" when reference != "TWDXCPRTC":
                         returnedValue = ConvertToType<T>("426", nullAlterative);
                         break;
 
-                    case "OptionMask":
+                    case "OptionMask" when reference != "TWDXCPRTC":
                         returnedValue = ConvertToType<T>("0x0000", nullAlterative);
                         break;
 
