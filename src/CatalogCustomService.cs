@@ -51,9 +51,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Catalog.BusinessCatalog
             }
             catch (Exception exception)
             {
-                // Only a missing catalog folder or a null argument is logged and turned into a
-                // null result; a load failure is rethrown with the file path, and every other
-                // exception is swallowed, also giving null.
+                // A missing catalog folder or a null argument is logged with its message and
+                // turned into a null result; a load failure is rethrown with the file path, and
+                // every other exception (no matching file, malformed XML) is logged with the
+                // reference, also giving null.
                 if ((exception is DirectoryNotFoundException) || (exception is ArgumentNullException))
                 {
                     Logger.LogError(exception.Message);
@@ -63,6 +64,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Catalog.BusinessCatalog
                     // The new exception carries only the file path; the inner exception and its
                     // stack trace are dropped.
                     throw new LoadFailedException(filePath);
+                }
+                else
+                {
+                    Logger.LogError(string.Format(CultureInfo.InvariantCulture, "The device {0} could not be loaded", referencePlc), exception);
                 }
             }
 
@@ -78,8 +83,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Catalog.BusinessCatalog
         /// <returns></returns>
         public string LoadValue(Version catalogVersion, string referencePlc, DetailFields propertyName)
         {
-            // Stays empty when the lookup fails, so callers cannot tell a failure from an empty
-            // value.
+            // Stays empty when the lookup fails; the failure is logged, since the result alone
+            // does not tell it from an empty value.
             string propertyValue = string.Empty;
             string filePath = string.Empty;
 
@@ -94,7 +99,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Catalog.BusinessCatalog
             }
             catch (Exception exception)
             {
-                // Same exception policy as LoadCustomDevice, except that a swallowed error yields
+                // Same exception policy as LoadCustomDevice, except that a logged error yields
                 // an empty string instead of null.
                 if ((exception is DirectoryNotFoundException) || (exception is ArgumentNullException))
                 {
@@ -103,6 +108,10 @@ namespace JaldeMex.Automation.SoMachineBasic.Catalog.BusinessCatalog
                 else if (exception is LoadFailedException)
                 {
                     throw new LoadFailedException(filePath);
+                }
+                else
+                {
+                    Logger.LogError(string.Format(CultureInfo.InvariantCulture, "The {0} value of the device {1} could not be loaded", propertyName, referencePlc), exception);
                 }
             }
 

@@ -165,8 +165,15 @@ namespace JaldeMex.Automation.SoMachineBasic.Catalog.Tests
             Assert.Equal(string.Empty, value);
             Assert.False(cli.LookupDevice("PLC", 0xFFF, ref value));
             Assert.Null(value);
+
+            var standardError = Console.Error;
+            var errors = new StringWriter();
+            Console.SetError(errors);
             Assert.Null(custom.LoadCustomDevice(CatalogVersion, "TM999"));
             Assert.Equal(string.Empty, custom.LoadValue(CatalogVersion, "TM999", DetailFields.DigitalInputs));
+            Console.SetError(standardError);
+            Assert.Contains("The device TM999 could not be loaded", errors.ToString());
+            Assert.Contains("The DigitalInputs value of the device TM999 could not be loaded", errors.ToString());
         }
 
         [Fact]
