@@ -945,33 +945,33 @@ namespace JaldeMex.Automation.SoMachineBasic.Catalog.BusinessCatalog.CLICom
 
                     #region HSC reflex parameter init
                     case "HSC0RFX0Mask" :
-                        returnedValue = GetReflexOutputPropertie<T>(device, 0, 0, nullAlterative);
+                        returnedValue = GetReflexOutputProperty<T>(device, 0, 0, nullAlterative);
                         break;
 
                     case "HSC0RFX1Mask" :
-                        returnedValue = GetReflexOutputPropertie<T>(device, 0, 1, nullAlterative);
+                        returnedValue = GetReflexOutputProperty<T>(device, 0, 1, nullAlterative);
                         break;
                     case "HSC1RFX0Mask" :
-                        returnedValue = GetReflexOutputPropertie<T>(device, 1, 0, nullAlterative);
+                        returnedValue = GetReflexOutputProperty<T>(device, 1, 0, nullAlterative);
                         break;
 
                     case "HSC1RFX1Mask" :
-                        returnedValue = GetReflexOutputPropertie<T>(device, 1, 1, nullAlterative);
+                        returnedValue = GetReflexOutputProperty<T>(device, 1, 1, nullAlterative);
                         break;
 
                     case "HSC2RFX0Mask" :
-                        returnedValue = GetReflexOutputPropertie<T>(device, 2, 0, nullAlterative);
+                        returnedValue = GetReflexOutputProperty<T>(device, 2, 0, nullAlterative);
                         break;
 
                     case "HSC2RFX1Mask" :
-                        returnedValue = GetReflexOutputPropertie<T>(device, 2, 1, nullAlterative);
+                        returnedValue = GetReflexOutputProperty<T>(device, 2, 1, nullAlterative);
                         break;
                         
                     case "HSC3RFX0Mask" :
-                        returnedValue = GetReflexOutputPropertie<T>(device, 3, 0, nullAlterative);
+                        returnedValue = GetReflexOutputProperty<T>(device, 3, 0, nullAlterative);
                         break;
                     case "HSC3RFX1Mask" :
-                        returnedValue = GetReflexOutputPropertie<T>(device, 3, 1, nullAlterative);
+                        returnedValue = GetReflexOutputProperty<T>(device, 3, 1, nullAlterative);
                         break;
                     #endregion
 
@@ -1040,21 +1040,20 @@ namespace JaldeMex.Automation.SoMachineBasic.Catalog.BusinessCatalog.CLICom
         }
 
         /// <summary>
-        /// Returns a one-bit mask for the output mapped to reflex output reflexOuputIndex of
+        /// Returns a one-bit mask for the output mapped to reflex output reflexOutputIndex of
         /// counter hscIndex. Returns 0x0000 when no mapping exists.
         /// </summary>
-        private static T GetReflexOutputPropertie<T>(Device device, int hscIndex, int reflexOuputIndex, T nullAlterative)
+        private static T GetReflexOutputProperty<T>(Device device, int hscIndex, int reflexOutputIndex, T nullAlterative)
         {
-            var reflexOutputIndex = CatalogHelper.GetHscReflexOutputMapping(device, hscIndex, reflexOuputIndex);
+            var outputIndex = CatalogHelper.GetHscReflexOutputMapping(device, hscIndex, reflexOutputIndex);
             
-            if (!reflexOutputIndex.HasValue)
+            if (!outputIndex.HasValue)
             {
                 return ConvertToType<T>("0x0000", nullAlterative);
             }
             
-            // The null branch cannot be taken after the HasValue check above. For example, output
-            // index 5 gives mask 32.
-            var mask = (reflexOutputIndex == null) ? null : (int?)(1 << reflexOutputIndex);
+            // For example, output index 5 gives mask 32.
+            var mask = 1 << outputIndex.Value;
 
             // mask.ToString() uses the current culture, so its text has no "0x" prefix and is
             // parsed as decimal.
