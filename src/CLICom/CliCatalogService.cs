@@ -380,7 +380,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Catalog.BusinessCatalog.CLICom
                         // handle InvalidOperationException.
                         throw new InvalidOperationException("Imposible to get the pto index");
                     }
-                    var mapping = (mappingCollection.PtoMappings.OfType<Entities.PLCObjects.PtoMapping>()).FirstOrDefault(pto => pto.Type == PtoTypeEnum.PTO && pto.Index == ptoIndex);
+                    var mapping = mappingCollection.PtoMappings.FirstOrDefault(pto => pto.Type == PtoTypeEnum.PTO && pto.Index == ptoIndex);
                     if (mapping == null)
                     {
                         throw new InvalidOperationException("Imposible to get the pto mapping");
@@ -792,8 +792,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Catalog.BusinessCatalog.CLICom
                     // handed to ConvertToType as the text "True" or "False".
                     case "HasSecondSerialPort":
 
-                        var serialLineNumer = CatalogHelper.GetSerialLineNumber(device);
-                        bool hasSerialLine = (serialLineNumer > 1) ? true : false;
+                        var serialLineNumber = CatalogHelper.GetSerialLineNumber(device);
+                        bool hasSerialLine = serialLineNumber > 1;
 
                         returnedValue = ConvertToType<T>(hasSerialLine.ToString(System.Globalization.CultureInfo.InvariantCulture), nullAlterative);
                         break;
