@@ -399,7 +399,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Catalog.BusinessCatalog.CLICom
                             break;
                         case "PulseDirOutputMask" :
                             //This control allow to know if the pulse output dir is activated
-                            if (mapping.PulseDirectionSecondOutputMapping.Mask != 0xFF)
+                            if (mapping.PulseDirectionSecondOutputMapping.Mask != Entities.PLCObjects.PtoIoMappingCollection.NotUsedMask)
                             {
                                 value = (uint)mapping.PulseDirectionFirstOutputMapping.Mask + (uint)mapping.PulseDirectionSecondOutputMapping.Mask;
                                 break;
@@ -719,7 +719,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Catalog.BusinessCatalog.CLICom
                     case "PlcType":
 
                         var refType = device.Identification.Id;
-                        var refHexa = "0x";
+                        var refHexa = HexaPrefix;
 
                         if (refType != null && refType.Contains(" "))
                         {
@@ -736,7 +736,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Catalog.BusinessCatalog.CLICom
                         
                     case "CartridgeType":
                         var refCTType = device.Identification.Id;
-                        var refCTHexa = "0x";
+                        var refCTHexa = HexaPrefix;
 
                         if (refCTType != null && refCTType.Contains(" "))
                         {

@@ -15,7 +15,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Entities.PLCObjects
         /// <summary>
         /// Mask of an I/O that the mapping does not use.
         /// </summary>
-        private const byte NotUsedMask = 0xFF;
+        public const byte NotUsedMask = 0xFF;
 
         private const string HexaPrefix = "0x";
 
