@@ -44,10 +44,8 @@ namespace JaldeMex.Automation.SoMachineBasic.Catalog.BusinessCatalog
 
                 // Includes must be expanded before the device is built, since the loader reads the
                 // merged document.
-                xmlDoc.ReplaceXIncludes(Services.ProductVersionProviderService.BuildType.SoMB, catalogVersion, 25);
-                var detailsView = ProductsLoader.LoadDevice(xmlDoc, catalogVersion);
-
-                return detailsView;
+                xmlDoc.ReplaceXIncludes(BuildType.SoMB, catalogVersion, 25);
+                return ProductsLoader.LoadDevice(xmlDoc, catalogVersion);
             }
             catch (Exception exception)
             {
@@ -93,7 +91,7 @@ namespace JaldeMex.Automation.SoMachineBasic.Catalog.BusinessCatalog
                 filePath = ReferenceCatalogPath(referencePlc);
 
                 var xmlDoc = XDocument.Load(filePath);
-                xmlDoc.ReplaceXIncludes(Services.ProductVersionProviderService.BuildType.SoMB, catalogVersion, 25);
+                xmlDoc.ReplaceXIncludes(BuildType.SoMB, catalogVersion, 25);
                 Device device = ProductsLoader.LoadDevice(xmlDoc, catalogVersion);
                 propertyValue = CatalogHelper.GetDetailFieldValue(device, propertyName);
             }
